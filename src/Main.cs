@@ -146,7 +146,8 @@ public class Main : MonoBehaviour, IRevMobListener
     Vector2 displacement = Vector2.zero;
     public Transform gyroPoint;
 
-    public static int currentGpsMode;
+    public enum GpsMode { Geo, Compass, Globe };
+    public static GpsMode currentGpsMode;
     public static int currentSolarMode;
 
     public VectorLines solarLineScript;
@@ -321,7 +322,7 @@ public class Main : MonoBehaviour, IRevMobListener
             var dR = fSpectrum[maxN + 1] / fSpectrum[maxN];
             freqN += 0.5f * (dR * dR - dL * dL);
         }
-        pitchValue = freqN * AudioSettings.outputSampleRate / fpSamples; // convert index to frequency
+        pitchValue = freqN * AudioSettings.outputSampleRate / 2 / fpSamples; // convert index to frequency
     }
 
     public int fpSamples = 1024;
@@ -612,6 +613,10 @@ public class Main : MonoBehaviour, IRevMobListener
 
     private IEnumerator ToggleNOxa(bool newBool)
     {
+        if (nodeScript.isReading)
+        {
+            NodeWrapper.Node.SwitchOxaSensors(newBool);
+        }
         toggleGyro = newBool;
         yield return null;
     }
@@ -1062,7 +1067,7 @@ public class Main : MonoBehaviour, IRevMobListener
             if (mode == Mode.Gps)
             {
                 currentGpsMode++;
-                if (currentGpsMode > 2)
+                if (currentGpsMode > GpsMode.Globe)
                 {
                     currentGpsMode = 0;
                 }
@@ -1089,6 +1094,12 @@ public class Main : MonoBehaviour, IRevMobListener
 
         if (GUI.Button(new Rect(50f, 1600f, 200f, 120f), GUIContent.none, "Blank"))
         {
+            Utilities.nodeOn = !Utilities.nodeOn;
+            if (!Utilities.nodeOn)
+            {
+                StartCoroutine(ToggleNode(false));
+            }
+            ChangeMode(Utilities.nodeOn ? Mode.nOn : Mode.Gps);
         }
 
         switch (mode)
