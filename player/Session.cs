@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -58,6 +59,40 @@ namespace Player
                 started = true;
                 Scene.Build();
                 Host.Load(typeof(Main).Assembly);
+            }
+        }
+
+        static string V(Vector3 v)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "({0:F3}, {1:F3}, {2:F3})", v.x, v.y, v.z);
+        }
+
+        // What a person would see of the 3D scene: the cameras that render, and the objects with a
+        // renderer, where they are, which way they turn and what texture they show.
+        static void ShowScene()
+        {
+            foreach (GameObject g in GameObject.list.Where(g => g.activeInHierarchy))
+            {
+                Camera c = g.GetComponent<Camera>();
+                if (c != null && c.enabled)
+                {
+                    Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera {0} fov {1:F2}", g.name, c.fieldOfView));
+                }
+                Renderer r = g.GetComponent<Renderer>();
+                if (r != null)
+                {
+                    Quaternion q = g.transform.rotation;
+                    Texture t = r.material.mainTexture;
+                    WebCamTexture cam = t as WebCamTexture;
+                    Console.WriteLine("object " + g.name + (r.enabled ? " on" : " off") + " position " + V(g.transform.position)
+                        + string.Format(CultureInfo.InvariantCulture, " rotation ({0:F3}, {1:F3}, {2:F3}, {3:F3})", q.x, q.y, q.z, q.w)
+                        + (t == null ? "" : " texture " + (cam != null ? (cam.isPlaying ? "camera playing" : "camera stopped") : GUI.Describe(t))));
+                }
+                AudioSource a = g.GetComponent<AudioSource>();
+                if (a != null && a.mute)
+                {
+                    Console.WriteLine("audio " + g.name + " muted");
+                }
             }
         }
 
@@ -119,7 +154,7 @@ namespace Player
             switch (p[0])
             {
                 case "tap":
-                    GUI.tap = new Vector2(F(p[1]), F(p[2]));
+                    GUI.Aim(new Vector2(F(p[1]), F(p[2])));
                     Host.Frame();
                     Host.Frame();
                     break;
@@ -158,6 +193,7 @@ namespace Player
                     {
                         Console.WriteLine(d);
                     }
+                    ShowScene();
                     break;
                 case "quit":
                     Host.quit = true;

@@ -131,8 +131,7 @@ public class GeoData : MonoBehaviour
             {
                 // Frames step backwards, one every 0.25 s. When the loop reaches index 0 that
                 // frame holds for 1 s before wrapping to the last index. currentFrame is shared
-                // across modes, so after switching to a shorter list it can point past that list's
-                // end.
+                // across modes, so past the end of a shorter list it wraps to that list's end too.
                 animationTimer -= Time.deltaTime;
                 if (animationTimer <= 0f)
                 {
@@ -142,7 +141,7 @@ public class GeoData : MonoBehaviour
                     currentFrame--;
                     if (currentMode == 0)
                     {
-                        if (currentFrame < 0)
+                        if (currentFrame < 0 || currentFrame >= landTempTex.Count)
                         {
                             currentFrame = landTempTex.Count - 1;
                         }
@@ -159,7 +158,7 @@ public class GeoData : MonoBehaviour
                     {
                         if (currentMode == 1)
                         {
-                            if (currentFrame < 0)
+                            if (currentFrame < 0 || currentFrame >= seaTempTex.Count)
                             {
                                 currentFrame = seaTempTex.Count - 1;
                             }
@@ -176,7 +175,7 @@ public class GeoData : MonoBehaviour
                         {
                             if (currentMode == 2)
                             {
-                                if (currentFrame < 0)
+                                if (currentFrame < 0 || currentFrame >= vegTex.Count)
                                 {
                                     currentFrame = vegTex.Count - 1;
                                 }
@@ -193,7 +192,7 @@ public class GeoData : MonoBehaviour
                             {
                                 if (currentMode == 3)
                                 {
-                                    if (currentFrame < 0)
+                                    if (currentFrame < 0 || currentFrame >= chlorTex.Count)
                                     {
                                         currentFrame = chlorTex.Count - 1;
                                     }
@@ -231,23 +230,23 @@ public class GeoData : MonoBehaviour
             }
         }
         // This reads the date list with the same index as the texture list, so both lists must
-        // have equal length.
+        // have equal length; the index wraps for the frame before Update has wrapped it.
         if (imagesReady && isOn)
         {
             Rect rect = new Rect(1008f, 597f, 80f, 100f);
             switch (currentMode)
             {
                 case 0:
-                    GUI.Label(rect, landDates[currentFrame], "GeoStyle2");
+                    GUI.Label(rect, landDates[currentFrame % landDates.Count], "GeoStyle2");
                     break;
                 case 1:
-                    GUI.Label(rect, seaDates[currentFrame], "GeoStyle2");
+                    GUI.Label(rect, seaDates[currentFrame % seaDates.Count], "GeoStyle2");
                     break;
                 case 2:
-                    GUI.Label(rect, vegDates[currentFrame], "GeoStyle2");
+                    GUI.Label(rect, vegDates[currentFrame % vegDates.Count], "GeoStyle2");
                     break;
                 case 3:
-                    GUI.Label(rect, chlorDates[currentFrame], "GeoStyle2");
+                    GUI.Label(rect, chlorDates[currentFrame % chlorDates.Count], "GeoStyle2");
                     break;
             }
         }

@@ -56,6 +56,9 @@ namespace UnityEngine
         internal static List<string> drawn = new List<string>();
         internal static Vector2? tap;
         internal static Vector2? hold;
+        static int aimed = -1;
+        static List<KeyValuePair<Rect, Matrix4x4>> controls = new List<KeyValuePair<Rect, Matrix4x4>>();
+        static List<KeyValuePair<Rect, Matrix4x4>> lastControls = controls;
 
         public static Matrix4x4 matrix = Matrix4x4.identity;
         public static Color color = Color.white;
@@ -73,6 +76,7 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             drawing = new List<string>();
+            controls = new List<KeyValuePair<Rect, Matrix4x4>>();
         }
 
         internal static bool Reset()
@@ -90,7 +94,9 @@ namespace UnityEngine
         {
             drawn = drawing;
             drawing.Add("gl line vertices " + Host.lineVertices);
+            lastControls = controls;
             tap = null;
+            aimed = -1;
         }
 
         static void Record(string kind, string text, GUIStyle style, Rect position)
@@ -99,14 +105,16 @@ namespace UnityEngine
             drawing.Add(kind + quoted + (style == null ? "" : " " + style.name) + " " + position);
         }
 
+        static Vector2 Local(Matrix4x4 inverse, Vector2 point)
+        {
+            return inverse.MultiplyPoint(new Vector3(point.x, point.y, 0f));
+        }
+
         static bool Takes(ref Vector2? point, Rect position)
         {
-            if (point == null || !enabled)
-            {
-                return false;
-            }
-            Vector3 p = matrix.inverse.MultiplyPoint(new Vector3(point.Value.x, point.Value.y, 0f));
-            if (!position.Contains(new Vector2(p.x, p.y)))
+            Matrix4x4 inverse = matrix.inverse;
+            controls.Add(new KeyValuePair<Rect, Matrix4x4>(enabled ? position : new Rect(), inverse));
+            if (point == null || !enabled || !position.Contains(Local(inverse, point.Value)) || (aimed >= 0 && aimed != controls.Count - 1))
             {
                 return false;
             }
@@ -114,9 +122,36 @@ namespace UnityEngine
             return true;
         }
 
+        // A tap goes to the first enabled control whose rect holds it, unless a later one's rect
+        // starts right at the tap (where two buttons overlap, the one aimed at by its corner),
+        // as laid out in the frame before.
+        internal static void Aim(Vector2 point)
+        {
+            tap = point;
+            aimed = -1;
+            for (int i = lastControls.Count - 1; i >= 0; i--)
+            {
+                Vector2 p = Local(lastControls[i].Value, point);
+                Rect r = lastControls[i].Key;
+                if (r.Contains(p) && (aimed < 0 || (Mathf.Abs(p.x - r.x) < 0.5f && Mathf.Abs(p.y - r.y) < 0.5f)))
+                {
+                    aimed = i;
+                }
+            }
+        }
+
+        internal static string Describe(Texture image)
+        {
+            return image == null ? "null" : string.IsNullOrEmpty(image.name) ? image.width + "x" + image.height : image.name;
+        }
+
         public static void DrawTexture(Rect position, Texture image)
         {
-            drawing.Add("texture " + (image == null ? "null" : image.name) + " " + position);
+            Vector3 origin = matrix.MultiplyPoint(Vector3.zero);
+            Vector3 right = matrix.MultiplyPoint(new Vector3(1f, 0f, 0f)) - origin;
+            float angle = Mathf.Rad2Deg * (float)System.Math.Atan2(right.y, right.x);
+            string turned = Mathf.Abs(angle) > 0.01f ? " rotated " + angle.ToString("0.##", CultureInfo.InvariantCulture) : "";
+            drawing.Add("texture " + Describe(image) + " " + position + turned);
         }
 
         public static void Label(Rect position, string text, GUIStyle style)
@@ -143,7 +178,12 @@ namespace UnityEngine
         public static bool RepeatButton(Rect position, string text, GUIStyle style)
         {
             Record("repeatbutton", text, style, position);
-            return Takes(ref hold, position) | Takes(ref tap, position);
+            bool held = hold != null && enabled && position.Contains(Local(matrix.inverse, hold.Value));
+            if (held)
+            {
+                hold = null;
+            }
+            return Takes(ref tap, position) | held;
         }
 
         public static bool Toggle(Rect position, bool value, string text, GUIStyle style)

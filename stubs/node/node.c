@@ -42,6 +42,7 @@ static NodeData readings;
 static float chroma[3];
 static int chroma_pending;
 static int connected;
+static int ready_pending;
 static int kore_on, clima_on, therm_on, oxa_on;
 static char device_name[256] = "NODE";
 static char device_uuid[37];
@@ -147,13 +148,13 @@ void u_connect(const char *id)
     send("DidConnect", "");
     send("SetOxaALabel", oxa_a_label);
     send("SetOxaBLabel", oxa_b_label);
-    send("Ready", "");
+    ready_pending = 1;
 }
 
 void u_sensorsOff(void)
 {
     kore_on = clima_on = therm_on = oxa_on = 0;
-    connected = 0;
+    connected = ready_pending = 0;
     send("DidDisconnect", "");
 }
 
@@ -224,5 +225,11 @@ void u_getNodeData(NodeData *data)
     if (handed_over)
     {
         send("DidSendColorData", "");
+    }
+    if (ready_pending)
+    {
+        /* The device is ready once it streams its first readings. */
+        ready_pending = 0;
+        send("Ready", "");
     }
 }
