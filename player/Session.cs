@@ -71,12 +71,13 @@ namespace Player
         // renderer, where they are, which way they turn and what texture they show.
         static void ShowScene()
         {
+            Console.WriteLine("screen " + Screen.orientation);
             foreach (GameObject g in GameObject.list.Where(g => g.activeInHierarchy))
             {
                 Camera c = g.GetComponent<Camera>();
-                if (c != null && c.enabled)
+                if (c != null)
                 {
-                    Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera {0} fov {1:F2}", g.name, c.fieldOfView));
+                    Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera {0} {1} fov {2:F2} rect {3}", g.name, c.enabled ? "on" : "off", c.fieldOfView, c.rect));
                 }
                 Renderer r = g.GetComponent<Renderer>();
                 if (r != null)

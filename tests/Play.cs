@@ -58,13 +58,12 @@ namespace Tests
         public string[] Shown(int n = -1)
         {
             string[] shows = Shows;
-            return shows[n < 0 ? shows.Length + n : n].Split('\n').TakeWhile(l => !l.StartsWith("gl line")).ToArray();
+            return shows[n < 0 ? shows.Length + n : n].Split('\n').TakeWhile(l => !l.StartsWith("---")).ToArray();
         }
 
         public int LineVertices(int n = -1)
         {
-            MatchCollection m = Regex.Matches(Output, "gl line vertices (\\d+)");
-            return int.Parse(m[n < 0 ? m.Count + n : n].Groups[1].Value);
+            return int.Parse(Shown(n).First(l => l.StartsWith("gl line vertices ")).Substring(17));
         }
 
         public bool Has(string line, int n = -1)
