@@ -162,7 +162,8 @@ namespace UnityEngine
             }
         }
 
-        // Magnitudes are |X[k]| / (2N) for an FFT of 2N windowed samples: a full-scale sine on a bin reads 0.5 unwindowed.
+        // Amplitude spectrum of the latest 2N windowed samples, 2|X[k]| over the window's sum: a sine
+        // of amplitude A on a bin reads A in any window.
         public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
         {
             int n = samples.Length;
@@ -176,6 +177,7 @@ namespace UnityEngine
             GetOutputData(input, channel);
             double[] re = new double[size];
             double[] im = new double[size];
+            double gain = 0;
             for (int i = 0; i < size; i++)
             {
                 double x = 2 * Math.PI * i / (size - 1);
@@ -189,11 +191,12 @@ namespace UnityEngine
                     _ => 1
                 };
                 re[i] = input[i] * w;
+                gain += w;
             }
             Fft(re, im);
             for (int i = 0; i < n; i++)
             {
-                samples[i] = (float)(Math.Sqrt(re[i] * re[i] + im[i] * im[i]) / size);
+                samples[i] = (float)(2 * Math.Sqrt(re[i] * re[i] + im[i] * im[i]) / gain);
             }
         }
 
