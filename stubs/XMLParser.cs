@@ -50,16 +50,6 @@ public class XMLNode
             }
             current = found;
         }
-        string last = parts[parts.Length - 1];
-        if (last == "_text")
-        {
-            return current.InnerText;
-        }
-        if (last.StartsWith("@") && current is XmlElement)
-        {
-            XmlAttribute attribute = ((XmlElement)current).GetAttributeNode(last.Substring(1));
-            return attribute == null ? null : attribute.Value;
-        }
-        return null;
+        return parts[parts.Length - 1] == "_text" ? current.InnerText : null;
     }
 }
