@@ -29,15 +29,11 @@ namespace Player
             return m;
         }
 
-        static GameObject Model(string name, Transform parent = null)
+        static GameObject Model(string name)
         {
             GameObject g = new GameObject(name, typeof(MeshFilter), typeof(MeshRenderer));
             g.GetComponent<MeshFilter>().sharedMesh = Cube();
             g.GetComponent<Renderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = name };
-            if (parent != null)
-            {
-                g.transform.SetParent(parent);
-            }
             return g;
         }
 

@@ -89,7 +89,7 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in b.GetType().GetFields(Any))
             {
-                bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsStatic && (f.Attributes & FieldAttributes.NotSerialized) == 0;
+                bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsStatic && !f.IsDefined(typeof(NonSerializedAttribute));
                 if (!serialized || f.GetValue(b) != null)
                 {
                     continue;

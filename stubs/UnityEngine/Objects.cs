@@ -394,7 +394,6 @@ namespace UnityEngine
         public float depth;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Shader replacementShader;
 
         public static Camera main
         {
@@ -420,7 +419,6 @@ namespace UnityEngine
 
         public void SetReplacementShader(Shader shader, string replacementTag)
         {
-            replacementShader = shader;
         }
     }
 
@@ -451,21 +449,13 @@ namespace UnityEngine
     {
         public bool useWorldSpace = true;
         Vector3[] positions = new Vector3[0];
-        Color startColor;
-        Color endColor;
-        float startWidth;
-        float endWidth;
 
         public void SetColors(Color start, Color end)
         {
-            startColor = start;
-            endColor = end;
         }
 
         public void SetWidth(float start, float end)
         {
-            startWidth = start;
-            endWidth = end;
         }
 
         public void SetVertexCount(int count)
@@ -507,9 +497,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-
         public Shader shader;
+        public Color color = Color.white;
         public Texture mainTexture;
         public Vector2 mainTextureOffset;
 
@@ -518,15 +507,12 @@ namespace UnityEngine
             this.shader = shader;
         }
 
-        public Color color
-        {
-            get { return colors.TryGetValue("_Color", out Color c) ? c : Color.white; }
-            set { colors["_Color"] = value; }
-        }
-
         public void SetColor(string propertyName, Color value)
         {
-            colors[propertyName] = value;
+            if (propertyName == "_Color")
+            {
+                color = value;
+            }
         }
 
         public bool SetPass(int pass)
@@ -550,16 +536,13 @@ namespace UnityEngine
     {
         public const int LINES = 1;
         static int mode;
-        static int depth;
 
         public static void PushMatrix()
         {
-            depth++;
         }
 
         public static void PopMatrix()
         {
-            depth--;
         }
 
         public static void LoadOrtho()
@@ -585,11 +568,6 @@ namespace UnityEngine
             {
                 Host.lineVertices++;
             }
-        }
-
-        public static void Vertex3(float x, float y, float z)
-        {
-            Vertex(new Vector3(x, y, z));
         }
 
         public static void End()
