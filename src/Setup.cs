@@ -12,7 +12,7 @@ public class Setup : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// When switched on, orientation follows the accelerometer x: portrait flips upside down
-		// below -0.01 and returns to portrait below 0.01. When off, it follows the device
+		// below -0.01 and returns to portrait above 0.01. When off, it follows the device
 		// orientation and ignores flat and landscape poses.
 		if (switchBool) {
 			if (Screen.orientation == ScreenOrientation.Portrait) {
@@ -20,7 +20,7 @@ public class Setup : MonoBehaviour {
 					Screen.orientation = ScreenOrientation.PortraitUpsideDown;
 				}
 			} else if (Screen.orientation == ScreenOrientation.PortraitUpsideDown) {
-				if (Input.acceleration.x < 0.01f) {
+				if (Input.acceleration.x > 0.01f) {
 					Screen.orientation = ScreenOrientation.Portrait;
 				}
 			}

@@ -93,10 +93,13 @@ namespace Tests
         public void SmallComponentsDoWhatTheirCodeSays()
         {
             Play play = new Play();
-            play.Run("screen 1080 1920\norientation PortraitUpsideDown\nwait 0.6\nshow\nsend \"Main Camera\" Detect\nsend \"Main Camera\" Switch\nshow\n");
+            play.Run("screen 1080 1920\norientation PortraitUpsideDown\nwait 0.6\nshow\nsend \"Main Camera\" Detect\nsend \"Main Camera\" Switch\naccel -0.5 0 0\nwait 0.1\nshow\nwait 0.01\nshow\naccel 0.5 0 0\nwait 0.1\nshow\nsend \"Main Camera\" ToggleControl true\nscroll 1\nshow\n");
             Assert.True(play.Has("camera AudioCamera off fov 60.00 rect 0 0 0.52 ", 0));
             Assert.True(play.Has("screen PortraitUpsideDown", 0));
-            Assert.Contains("screen Portrait", play.Shown(1));
+            Assert.True(play.Has("screen PortraitUpsideDown", 1));
+            Assert.True(play.Has("screen PortraitUpsideDown", 2));
+            Assert.Contains("screen Portrait", play.Shown(3));
+            Assert.True(play.Has("camera Main Camera on fov 58.00", 4));
             Assert.Matches("Main: 1\n", play.Output);
             Assert.True(play.Has("texture blackTex 0 1728 1080 192"));
             play.NoException();

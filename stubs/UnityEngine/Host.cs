@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -55,7 +56,14 @@ namespace UnityEngine
             }
             try
             {
-                object[] given = m.GetParameters().Length == 0 ? new object[0] : new object[] { args.Length > 0 ? args[0] : null };
+                ParameterInfo[] parameters = m.GetParameters();
+                object arg = args.Length > 0 ? args[0] : null;
+                if (parameters.Length > 0 && arg is string && parameters[0].ParameterType.IsPrimitive)
+                {
+                    // SendMessage hands its value to the parameter: the message's text as that type.
+                    arg = ((string)arg).Length == 0 ? null : Convert.ChangeType(arg, parameters[0].ParameterType, CultureInfo.InvariantCulture);
+                }
+                object[] given = parameters.Length == 0 ? new object[0] : new object[] { arg };
                 IEnumerator routine = m.Invoke(target, given) as IEnumerator;
                 if (routine != null)
                 {
@@ -65,6 +73,10 @@ namespace UnityEngine
             catch (TargetInvocationException e)
             {
                 Debug.LogException(e.InnerException);
+            }
+            catch (FormatException e)
+            {
+                Debug.LogException(e);
             }
             return true;
         }
