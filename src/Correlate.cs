@@ -48,6 +48,7 @@ public class Correlate : MonoBehaviour {
         GetMunsellValue(nodeColor.x, nodeColor.y, nodeColor.z);
         Debug.Log("GetMunsellValue fired");
 
+        Destroy(tex1);
         tex1 = MakeTexFromColor(new Color(nodeColor.x / 255, nodeColor.y / 255, nodeColor.z / 255, 1));
 
         
@@ -58,6 +59,7 @@ public class Correlate : MonoBehaviour {
         float b = controlD[sortedCorrelations[0].Key][2];
 
         Color tempColor = new Color(r / 255, g / 255, b / 255, 1);
+        Destroy(tex2);
         tex2 = MakeTexFromColor(tempColor);
 
         munsellColor = tempColor;
@@ -156,8 +158,8 @@ public class Correlate : MonoBehaviour {
     }
 
     /// <summary>
-    /// With the offsets left at 0 this is a running cosine similarity; the result averages the
-    /// prefix scores after 1, 2 and 3 channels, and the first is always 1 for non-zero inputs.
+    /// With the offsets left at 0 the score is minus the squared distance over all channels, so the
+    /// nearest colour, lightness included, scores highest.
     /// </summary>
     float CorrelateData(List<float> input, List<float> controlSet)
     {
@@ -181,11 +183,10 @@ public class Correlate : MonoBehaviour {
             float sumMult = xMultY.Sum();
             float sumSqTest = xSq.Sum();
             float sumSqControl = ySq.Sum();
-            // An all-zero input or control colour gives 0/0, which is NaN in float.
-            float result = sumMult / (Mathf.Sqrt(sumSqTest) * Mathf.Sqrt(sumSqControl));
+            float result = 2 * sumMult - sumSqTest - sumSqControl;
             resultList.Add(result);
         }
-        float finalResult = resultList.Average();
+        float finalResult = resultList.Last();
         return finalResult;
     }
 }

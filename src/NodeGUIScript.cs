@@ -93,6 +93,7 @@ public class NodeGUIScript : MonoBehaviour
 		Texture2D newTex = new Texture2D (1, 1, TextureFormat.ARGB32, false);
 		newTex.SetPixel (0, 0, color);
 		newTex.Apply ();
+		Destroy (colorTex);
 		colorTex = newTex;
 		if (Main.mode == Main.Mode.Munsell) {
 			correlateScript.TestColor2 ();

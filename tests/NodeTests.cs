@@ -107,9 +107,11 @@ namespace Tests
         [Fact]
         public void MunsellNamesTheNearestChip()
         {
-            Play play = Node("node r 0.2\nnode g 0.3\nnode b 0.6\n" + Connect + "tap 260 1500\ntap 600 700\nwait 0.2\nshow\ntap 55 1040\nshow\n");
-            Assert.True(play.Has("label \"5PB 2/4\" Munsell1 620 520", 0));
+            Play play = Node("node r 0.2\nnode g 0.3\nnode b 0.6\n" + Connect + "tap 260 1500\ntap 600 700\nwait 0.2\nshow\ntap 55 1040\nshow\n"
+                + "tap 55 1040\nnode r 0.5\nnode g 0.5\nnode b 0.5\ntap 600 700\nwait 0.2\nshow\n");
+            Assert.True(play.Has("label \"5PB 4/8\" Munsell1 620 520", 0));
             Assert.True(play.Has("label \"#334C99\" Munsell1", 1));
+            Assert.True(play.Has("label \"N 5/0\" Munsell1 620 520", 2), "a grey is matched by its lightness");
         }
 
         [Fact]
