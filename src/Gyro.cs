@@ -17,7 +17,7 @@ public class Gyro : MonoBehaviour
         gyrPoint2 = GameObject.Find("GyrPoint2").transform;
         gyrObj = GameObject.Find("Gyro").transform;
         // The offset is captured once at start. Each frame the point is placed at that offset
-        // rotated by the model, taken from the world origin rather than from the model's position.
+        // rotated by the model, taken from the model's position.
         relativeVect2 = gyrPoint2.position - gyrObj.position;
         Input.gyro.enabled = true;
         Input.compensateSensors = true;
@@ -28,7 +28,8 @@ public class Gyro : MonoBehaviour
         if (isGyro)
         {
             Quaternion q = gyro.attitude;
-            gyrObj.rotation = q;
+            // The sensor's attitude is right-handed; Unity is left-handed.
+            gyrObj.rotation = new Quaternion(q.x, q.y, -q.z, -q.w);
         }
         else
         {
@@ -39,6 +40,6 @@ public class Gyro : MonoBehaviour
             }
             gyrObj.rotation = Utilities.RealWorldScreenUp(Utilities.GetAccel(), Utilities.GetCompassRaw());
         }
-        gyrPoint2.position = gyrObj.rotation * relativeVect2;
+        gyrPoint2.position = gyrObj.position + gyrObj.rotation * relativeVect2;
     }
 }

@@ -429,6 +429,11 @@ public class Main : MonoBehaviour, IRevMobListener
         {
             installDate = System.DateTime.Now;
             PlayerPrefs.SetInt("newInstall", 1);
+            PlayerPrefs.SetInt("installDay", (int)(installDate.Ticks / TimeSpan.TicksPerDay));
+        }
+        else
+        {
+            installDate = new DateTime(PlayerPrefs.GetInt("installDay") * TimeSpan.TicksPerDay);
         }
 
         int appOpens = PlayerPrefs.GetInt("appOpens");

@@ -66,10 +66,10 @@ public class Utilities : MonoBehaviour
         compassRaw = compassRaw.normalized;
         
         // Crossing gravity with the magnetic vector gives a horizontal east axis; crossing again
-        // gives a horizontal north axis, so compass tilt drops out.
+        // gives a horizontal north axis, and north crossed with up gives west.
         Vector3 East = Vector3.Cross(accel,compassRaw);
-        East = Vector3.Cross(East,accel);
-        Quaternion r = Quaternion.LookRotation(-East, accel);
+        Vector3 North = Vector3.Cross(East,accel);
+        Quaternion r = Quaternion.LookRotation(Vector3.Cross(North,accel), accel);
 
         return r;
     }

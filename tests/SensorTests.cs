@@ -65,11 +65,12 @@ namespace Tests
         public void GyroModelFollowsAttitudeAndAltShowsPoint()
         {
             Play play = new Play();
-            play.Run("accel 0 -1 0\ncompass 0 20 -30 10\nwait 0.3\ntap 16 626\nwait 0.2\nshow\ngyro 0 0 0.7071068 0.7071068\nwait 0.2\ntap 55 1040\nshow\n");
+            play.Run("accel 0 -1 0\ncompass 0 20 -30 10\nwait 0.3\ntap 16 626\nwait 0.2\nshow\ngyro 0.7071068 0 0 0.7071068\nwait 0.2\ntap 55 1040\nshow\n");
             Assert.Equal(144, play.LineVertices(0));
-            Assert.Contains("rotation (0.000, 0.000, 0.707, 0.707)", Line(play, "object Gyro ", 1));
+            // The right-handed attitude in Unity's left-handed frame: a turn about x goes the other way.
+            Assert.Matches("rotation \\(0\\.707, 0\\.000, -?0\\.000, -0\\.707\\)", Line(play, "object Gyro ", 1));
             Assert.True(play.Has("label \"MAG/ACC\" MagReadout", 1));
-            Assert.True(play.Has("label \"-1\" MagReadout 383 614", 1));
+            Assert.True(play.Has("label \"-1\" MagReadout 745 614", 1));
             play.NoException();
         }
 
