@@ -103,7 +103,7 @@ public class SciData : MonoBehaviour {
 
 	IEnumerator UpdateData()
 	{
-		// switchOk and loading keep these values until UpdateText resets them.
+		// switchOk and loading keep these values until UpdateText or a failed download resets them.
 		switchOk = false;
 		loading = true;
 		GetDateTime ();
@@ -116,7 +116,7 @@ public class SciData : MonoBehaviour {
 		if (www.error == null)
 		{
 			solarWindDataString = www.text;
-			solarWindDataStrings = solarWindDataString.Split (new string[]{ System.Environment.NewLine }, System.StringSplitOptions.None);
+			solarWindDataStrings = solarWindDataString.Split (new string[]{ "\r\n", "\n" }, System.StringSplitOptions.None);
 
 			// get solar wind data
 			solarWindData.Clear ();
@@ -131,9 +131,9 @@ public class SciData : MonoBehaviour {
 					System.Convert.ToInt32 (elements[2]),
 					System.Convert.ToInt32 (elements[3]),
 					System.Convert.ToInt32 (elements[6]),
-					System.Convert.ToSingle (elements[7]),
-					System.Convert.ToSingle (elements[8]),
-					float.Parse(elements[9], System.Globalization.NumberStyles.Float)));
+					System.Convert.ToSingle (elements[7], System.Globalization.CultureInfo.InvariantCulture),
+					System.Convert.ToSingle (elements[8], System.Globalization.CultureInfo.InvariantCulture),
+					float.Parse(elements[9], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture)));
 			}
 
 			www = new WWW (solarXrayUrl);
@@ -154,6 +154,9 @@ public class SciData : MonoBehaviour {
 		else
 		{
 			Debug.Log ("Could not connect to ACE Solar Satellite.");
+			// Ends the loading state; switching stays off until there are records to show.
+			switchOk = solarWindData.Count > 0;
+			loading = false;
 		}
 	}
 	
@@ -244,6 +247,7 @@ public class SciData : MonoBehaviour {
 
 		// This order fixes the index used by UpdateText and OnGUI: 0 is density, 1 is speed and 2
 		// is temperature.
+		points.Clear ();
 		points.Add (line1);
 		points.Add (line2);
 		points.Add (line3);

@@ -14,6 +14,7 @@ namespace Tests
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("session").FullName;
         public string Output = "";
+        public string Locale;
 
         static readonly DirectoryInfo output = new DirectoryInfo(AppContext.BaseDirectory);
         static readonly string player = Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "player", "bin", output.Parent.Name, output.Name, "Player.dll");
@@ -39,6 +40,10 @@ namespace Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             };
+            if (Locale != null)
+            {
+                start.Environment["LC_ALL"] = Locale;
+            }
             using (Process p = Process.Start(start))
             {
                 string errors = p.StandardError.ReadToEndAsync().Result;
