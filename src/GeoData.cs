@@ -22,6 +22,7 @@ public class GeoData : MonoBehaviour
 	private string imageFetchUrl_2 = "&cs=rgb&format=PNG&width=512&height=256";
 	private TextureFormat format;
 	private bool imagesReady;
+	private int datasetsLoaded;
 	private float animationTimer;
 	public Material mat;
 	public Texture2D black;
@@ -267,7 +268,7 @@ public class GeoData : MonoBehaviour
             maxWait--;
             Debug.Log(maxWait);
         }
-        if (maxWait <= 0 || www.error != null)
+        if (!www.isDone || www.error != null)
         {
             timeout = true;
             Debug.Log("timeout");
@@ -298,9 +299,8 @@ public class GeoData : MonoBehaviour
                 // example, with maxFrames 10 each image adds 2.5.
                 loadingPercentage += 25f / (float)maxFrames;
             }
-            // The other datasets start half a second apart and then run at the same time. Only the
-            // chlorophyll coroutine sets imagesReady, so the animation can start before sea or
-            // vegetation frames finish loading.
+            // The other datasets start half a second apart and then run at the same time. The last
+            // of the three to finish sets imagesReady.
             StartCoroutine("GetSeaTemp");
             yield return new WaitForSeconds(0.5f);
             StartCoroutine("GetVeg");
@@ -310,14 +310,18 @@ public class GeoData : MonoBehaviour
     }
 
     /// <summary>
-    /// Unlike the land fetch, this has no timeout. A failed request still parses whatever text came
-    /// back, which may yield no ids.
+    /// Unlike the land fetch, this has no timeout. A failed request sets the timeout flag like it.
     /// </summary>
     private IEnumerator GetSeaTemp()
     {
         string url = seaTempUrl;
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null)
+        {
+            timeout = true;
+            yield break;
+        }
         seaTempHtml = www.text;
         bool idDone = GetSubStringsSea(seaTempHtml, "addSceneImage(", ")");
         yield return idDone;
@@ -333,6 +337,7 @@ public class GeoData : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
             loadingPercentage += 25f / (float)maxFrames;
         }
+        imagesReady = ++datasetsLoaded == 3;
     }
 
     private IEnumerator GetVeg()
@@ -340,6 +345,11 @@ public class GeoData : MonoBehaviour
         string url = vegUrl;
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null)
+        {
+            timeout = true;
+            yield break;
+        }
         vegHtml = www.text;
         bool idDone = GetSubStringsVeg(vegHtml, "addSceneImage(", ")");
         yield return idDone;
@@ -355,6 +365,7 @@ public class GeoData : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
             loadingPercentage += 25f / (float)maxFrames;
         }
+        imagesReady = ++datasetsLoaded == 3;
     }
 
     private IEnumerator GetChlor()
@@ -362,6 +373,11 @@ public class GeoData : MonoBehaviour
         string url = chlorUrl;
         WWW www = new WWW(url);
         yield return www;
+        if (www.error != null)
+        {
+            timeout = true;
+            yield break;
+        }
         chlorHtml = www.text;
         bool idDone = GetSubStringsChlor(chlorHtml, "addSceneImage(", ")");
         yield return idDone;
@@ -377,8 +393,7 @@ public class GeoData : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
             loadingPercentage += 25f / (float)maxFrames;
         }
-        // Ready is set on chlorophyll completion alone, not on the other three.
-        imagesReady = true;
+        imagesReady = ++datasetsLoaded == 3;
     }
 
     /// <summary>

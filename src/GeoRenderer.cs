@@ -130,9 +130,9 @@ public class GeoRenderer : MonoBehaviour
                 if (wireframe)
                 {
                     shadedMaterial.SetPass(0);
-                    // DrawMeshNow outside a render callback may not appear on screen. The
-                    // non-wireframe branch queues the mesh with DrawMesh, one call per submesh.
-                    Graphics.DrawMeshNow(m, r.transform.localToWorldMatrix);
+                    // Queued like the non-wireframe branch, as a mesh drawn now in Update never
+                    // reaches the screen.
+                    Graphics.DrawMesh(m, r.transform.localToWorldMatrix, shadedMaterial, 0);
                 }
                 else
                 {

@@ -136,11 +136,12 @@ public class PlotPoints : MonoBehaviour
         }
         point.transform.position = vect.normalized;
 
-        // Offset is stored relative to the globe so UpdateGlobePoint can re-rotate it whenever the
-        // earth turns.
+        // Offset is stored relative to the unturned globe; UpdateGlobePoint turns it with the earth,
+        // now and whenever the earth turns.
         relativeVect = point.transform.position - earth.transform.position;
 
         locationSet = true;
+        UpdateGlobePoint();
     }
     
     /// <summary>
@@ -287,12 +288,14 @@ public class PlotPoints : MonoBehaviour
             if (maxWait < 1)
             {
                 print("Timed out");
+                Input.location.Stop();
                 yield break;
             }
 
             if (Input.location.status == LocationServiceStatus.Failed)
             {
                 print("Unable to determine device location");
+                Input.location.Stop();
                 yield break;
             }
             else if (Input.location.status == LocationServiceStatus.Running)

@@ -214,13 +214,13 @@ public class Weather : MonoBehaviour {
 		XMLNode conditions = XMLParser.Parse(www.text);
         marsdate = conditions.GetValue("weather_report>0>sol>0>_text");
         // float.Parse throws on a non-numeric value such as "--", which ends the coroutine with
-        // the remaining Mars fields left unset. Parsing follows the current culture.
-        marsminC = float.Parse(conditions.GetValue("weather_report>0>magnitudes>0>min_temp>0>_text"));
-        marsmaxC = float.Parse(conditions.GetValue("weather_report>0>magnitudes>0>max_temp>0>_text"));
+        // the remaining Mars fields left unset. The report's numbers use a decimal point.
+        marsminC = float.Parse(conditions.GetValue("weather_report>0>magnitudes>0>min_temp>0>_text"), System.Globalization.CultureInfo.InvariantCulture);
+        marsmaxC = float.Parse(conditions.GetValue("weather_report>0>magnitudes>0>max_temp>0>_text"), System.Globalization.CultureInfo.InvariantCulture);
         marsminF = Utilities.CtoF(marsminC);
         marsmaxF = Utilities.CtoF(marsmaxC);
         // Divides the reading by 100 and rounds it to 2 decimals.
-        marspressure = System.Math.Round(float.Parse(conditions.GetValue("weather_report>0>magnitudes>0>pressure>0>_text")) / 100f, 2).ToString();
+        marspressure = System.Math.Round(float.Parse(conditions.GetValue("weather_report>0>magnitudes>0>pressure>0>_text"), System.Globalization.CultureInfo.InvariantCulture) / 100f, 2).ToString();
         marshumidity = conditions.GetValue("weather_report>0>magnitudes>0>abs_humidity>0>_text");
            // The feed uses "--" and "null" for missing values; these are swapped for display text.
            if(marshumidity == "--")
@@ -367,11 +367,13 @@ public class Weather : MonoBehaviour {
             if (maxWait < 1)
             {
                 Debug.Log("Timed out; weather");
+                Input.location.Stop();
                 yield break;
             }
             if (Input.location.status == LocationServiceStatus.Failed)
             {
                 Debug.Log("Unable to determine device location; weather");
+                Input.location.Stop();
                 yield break;
             }
             else if (Input.location.status == LocationServiceStatus.Running)

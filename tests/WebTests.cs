@@ -28,7 +28,7 @@ namespace Tests
             File.WriteAllBytes(Path.Combine(root, path), data);
         }
 
-        static string AceList()
+        static string AceList(int days = 3)
         {
             DateTime now = DateTime.Now;
             StringBuilder sb = new StringBuilder();
@@ -36,7 +36,7 @@ namespace Tests
             {
                 sb.Append("# header\n");
             }
-            for (int day = 1; day <= 3; day++)
+            for (int day = 1; day <= days; day++)
             {
                 for (int h = 0; h < 24; h++)
                 {
@@ -76,41 +76,69 @@ namespace Tests
         }
 
         [Fact]
+        public void SolarWindReloadsOnReturnInACommaLocale()
+        {
+            Play play = new Play().File("prefs.txt", "boughtAll=1\n");
+            play.Locale = "de_DE.UTF-8";
+            string list = "/ftp.swpc.noaa.gov/pub/lists/ace2/" + DateTime.Now.ToString("yyyyMM") + "_ace_swepam_1h.txt";
+            string www = Serve(play, root =>
+            {
+                Put(root, "a" + list, Encoding.ASCII.GetBytes(AceList()));
+                Put(root, "b" + list, Encoding.ASCII.GetBytes(AceList(2)));
+            }, out FileServer server).TrimEnd('\n');
+            play.Run(www + "/a\nwait 0.3\ntap 14 473\nwait 1.5\nshow\ntap 14 299\n" + www + "/b\ntap 14 473\nwait 1.5\nshow\n");
+            server.Stop();
+            Assert.True(play.Has("label \"10\" SolarReadoutC 866 474", 0));
+            Assert.Equal(140, play.LineVertices(0));
+            Assert.True(play.Has("label \"8\" SolarReadoutC 866 474", 1));
+            Assert.Equal(92, play.LineVertices(1));
+            play.NoException();
+        }
+
+        [Fact]
         public void SolarWindWithoutNetworkSaysSo()
         {
             Play play = new Play().File("prefs.txt", "boughtAll=1\n");
             play.Run("wait 0.3\ntap 14 473\nwait 0.5\nshow\n");
             Assert.Contains("Could not connect to ACE Solar Satellite.", play.Output);
+            Assert.False(play.Has("texture loadingAnimations"), "the loading animation ends");
             play.NoException();
+        }
+
+        // The four NEO datasets' pages, with so many frames each; 0 leaves that page out.
+        static void Neo(string root, params int[] frames)
+        {
+            string[] sets = { "MOD11C1_M_LSTDA", "MYD28M", "MOD13A2_M_NDVI", "MY1DMM_CHLORA" };
+            int id = 100;
+            for (int s = 0; s < sets.Length; s++)
+            {
+                StringBuilder page = new StringBuilder();
+                for (int i = 0; i < frames[s]; i++)
+                {
+                    id++;
+                    page.AppendFormat("<a onclick=\"addSceneImage({0})\">{1}</a> from 2026-0{2}-01 to <strong>2026-0{2}-2{3} </strong>\n", id, sets[s], i % 3 + 1, s);
+                    Put(root, "neo.sci.gsfc.nasa.gov/RenderData?si=" + id + "&cs=rgb&format=PNG&width=512&height=256", Data("frame.png"));
+                }
+                if (frames[s] > 0)
+                {
+                    Put(root, "neo.sci.gsfc.nasa.gov/Search.html?datasetId=" + sets[s], Encoding.ASCII.GetBytes(page.ToString()));
+                }
+            }
         }
 
         [Fact]
         public void GeoDataLoadsFourDatasetsAndAnimatesThem()
         {
             Play play = new Play().File("prefs.txt", "boughtAll=1\n");
-            string[] sets = { "MOD11C1_M_LSTDA", "MYD28M", "MOD13A2_M_NDVI", "MY1DMM_CHLORA" };
-            string www = Serve(play, root =>
-            {
-                int id = 100;
-                foreach (string set in sets)
-                {
-                    StringBuilder page = new StringBuilder();
-                    for (int i = 1; i <= 3; i++)
-                    {
-                        id++;
-                        page.AppendFormat("<a onclick=\"addSceneImage({0})\">{1}</a> from 2026-0{2}-01 to <strong>2026-0{2}-2{3} </strong>\n", id, set, i, sets.ToList().IndexOf(set));
-                        Put(root, "neo.sci.gsfc.nasa.gov/RenderData?si=" + id + "&cs=rgb&format=PNG&width=512&height=256", Data("frame.png"));
-                    }
-                    Put(root, "neo.sci.gsfc.nasa.gov/Search.html?datasetId=" + set, Encoding.ASCII.GetBytes(page.ToString()));
-                }
-            }, out FileServer server);
-            play.Run(www + "tap 757 1128\nwait 0.6\nshow\nwait 5\nshow\ntap 55 1040\nwait 0.3\nshow\n");
+            string www = Serve(play, root => Neo(root, 3, 20, 3, 3), out FileServer server);
+            play.Run(www + "tap 757 1128\nwait 0.6\nshow\nwait 4.2\nshow\nwait 5.2\nshow\ntap 55 1040\nwait 0.3\nshow\n");
             server.Stop();
             Assert.Matches("label \"GEO DATA UPLINK\\\\n[0-9.]+% COMPLETE\" GeoStyle", string.Join("\n", play.Shown(0)));
-            Assert.Matches("label \"2026\\\\n0[1-3]\\\\n20\" GeoStyle2 1008 597", string.Join("\n", play.Shown(1)));
-            Assert.Contains("texture 8x4", play.Shown(1).First(l => l.StartsWith("object GeoEarth")));
-            Assert.True(play.Has("texture geoLCARS[1]", 2));
-            Assert.Matches("label \"2026\\\\n0[1-3]\\\\n21\" GeoStyle2", string.Join("\n", play.Shown(2)));
+            Assert.True(play.Has("label \"GEO DATA UPLINK", 1), "the sea frames are still loading");
+            Assert.Matches("label \"2026\\\\n0[1-3]\\\\n20\" GeoStyle2 1008 597", string.Join("\n", play.Shown(2)));
+            Assert.Contains("texture 8x4", play.Shown(2).First(l => l.StartsWith("object GeoEarth")));
+            Assert.True(play.Has("texture geoLCARS[1]", 3));
+            Assert.Matches("label \"2026\\\\n0[1-3]\\\\n21\" GeoStyle2", string.Join("\n", play.Shown(3)));
             play.NoException();
         }
 
@@ -123,6 +151,13 @@ namespace Tests
             play.Run(www + "tap 757 1128\nwait 1.5\nshow\n");
             Assert.True(play.Has("label \"GEO DATA UPLINK\\n0% COMPLETE\" GeoStyle"));
             Assert.True(play.Has("label \"IF YOU'RE SEEING THIS,"));
+
+            Play noSea = new Play().File("prefs.txt", "boughtAll=1\n");
+            www = Serve(noSea, root => Neo(root, 3, 0, 3, 3), out server);
+            noSea.Run(www + "tap 757 1128\nwait 4.5\ntap 55 1040\nwait 0.3\nshow\n");
+            server.Stop();
+            Assert.True(noSea.Has("label \"IF YOU'RE SEEING THIS,"));
+            noSea.NoException();
         }
 
         static string Weather(string country)
@@ -154,7 +189,8 @@ namespace Tests
         public void MarsWeatherShowsTheRemsReport()
         {
             Play play = new Play().File("prefs.txt", "boughtAll=1\n");
-            string report = "<weather_report><sol>1234</sol><magnitudes><min_temp>-81</min_temp><max_temp>-12</max_temp><pressure>845</pressure>"
+            play.Locale = "de_DE.UTF-8";
+            string report = "<weather_report><sol>1234</sol><magnitudes><min_temp>-81</min_temp><max_temp>-12</max_temp><pressure>845.5</pressure>"
                 + "<abs_humidity>--</abs_humidity><wind_speed>null</wind_speed><atmo_opacity>Cloudy</atmo_opacity></magnitudes></weather_report>";
             string www = Serve(play, root => Put(root, "cab.inta-csic.es/rems/rems_weather.xml", Encoding.ASCII.GetBytes(report)), out FileServer server);
             play.Run(www + "wait 0.5\ntap 14 299\ntap 55 1040\nshow\n");
@@ -164,7 +200,7 @@ namespace Tests
             Assert.Matches("label \"-[0-9]+ C\" WeatherStyleLarge", string.Join("\n", play.Shown()));
             Assert.True(play.Has("label \"N/A KMPH \""));
             Assert.True(play.Has("label \"0%\" WeatherStyle"));
-            Assert.True(play.Has("label \"8.45 hPa\" WeatherStyle"));
+            Assert.True(play.Has("label \"8,45 hPa\" WeatherStyle"), "the report's decimal point is read in a comma locale");
             Assert.Matches("label \"[0-2][0-9]:[0-5][0-9]:[0-5][0-9]\" WeatherStyleLeft", string.Join("\n", play.Shown()));
         }
     }

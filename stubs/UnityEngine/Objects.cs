@@ -523,7 +523,7 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        public static void DrawMeshNow(Mesh mesh, Matrix4x4 matrix)
+        public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer)
         {
         }
 
