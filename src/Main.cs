@@ -231,7 +231,7 @@ public class Main : MonoBehaviour, IRevMobListener
 
     string modeOneButtonStyle = "Audio";
     string modeTwoButtonStyle = "BLevel";
-    string modeThreeButonStyle = "Gyro";
+    string modeThreeButtonStyle = "Gyro";
     string modeFourButtonStyle = "Device";
     string modeFiveButtonStyle = "Device0";
     string modeSixButtonStyle = "Device1";
@@ -675,7 +675,7 @@ public class Main : MonoBehaviour, IRevMobListener
         {
             modeOneButtonStyle = "Node1";
             modeTwoButtonStyle = "Node2";
-            modeThreeButonStyle = "Node3";
+            modeThreeButtonStyle = "Node3";
             modeFourButtonStyle = "Node4";
             modeFiveButtonStyle = "Node5";
             modeSixButtonStyle = "Node6";
@@ -685,7 +685,7 @@ public class Main : MonoBehaviour, IRevMobListener
         {
             modeOneButtonStyle = "Audio";
             modeTwoButtonStyle = "BLevel";
-            modeThreeButonStyle = "Gyro";
+            modeThreeButtonStyle = "Gyro";
             modeFourButtonStyle = "Device";
             modeFiveButtonStyle = "Device0";
             modeSixButtonStyle = "Device1";
@@ -792,8 +792,6 @@ public class Main : MonoBehaviour, IRevMobListener
 
     void OnGUI()
     {
-        Vector2 screenB = ScreenUtility.VirtualScreen;
-
         GUI.skin = guiSkin;
         GUI.depth = 0;
         GUI.matrix = ScreenUtility.Matrix;
@@ -830,7 +828,7 @@ public class Main : MonoBehaviour, IRevMobListener
 
         GUIStyle audioStyle = guiSkin.GetStyle(modeOneButtonStyle);
         GUIStyle sciStyle = guiSkin.GetStyle(modeTwoButtonStyle);
-        GUIStyle gyroStyle = guiSkin.GetStyle(modeThreeButonStyle);
+        GUIStyle gyroStyle = guiSkin.GetStyle(modeThreeButtonStyle);
         GUIStyle deviceStyle = guiSkin.GetStyle(modeFourButtonStyle);
         GUIStyle powerStyle = guiSkin.GetStyle("EMRG");
         GUIStyle magStyle = guiSkin.GetStyle(modeFiveButtonStyle);
@@ -1114,7 +1112,7 @@ public class Main : MonoBehaviour, IRevMobListener
                 {
                     for (var a = 0; a < 12; a++)
                     {
-                        float meter = samples[a] * 1f;
+                        float meter = samples[a];
                         GUI.DrawTexture(new Rect(460f + (a * 50f), (offset + 658f) - (readout[0].height * meter / 2f), readout[0].width, (readout[0].height * meter) + 5f), readout[0]);
                     }
                 }
@@ -1192,25 +1190,25 @@ public class Main : MonoBehaviour, IRevMobListener
                 if (!altMode)
                 {
                     GUI.DrawTexture(windowRect, devLCARSB);
-                    GUI.Label(new Rect(580f, 493f, 480f, windowRect.height), SystemInfo.operatingSystem.ToString().ToUpper(), "DeviceReadout");
-                    GUI.Label(new Rect(580f, 569f, 410f, windowRect.height), SystemInfo.deviceUniqueIdentifier.ToString().ToUpper(), "DeviceReadout");
-                    GUI.Label(new Rect(580f, 648f, 410f, windowRect.height), SystemInfo.deviceModel.ToString().ToUpper(), "DeviceReadout");
-                    var tempStrr = SystemInfo.deviceName.ToString().ToUpper();
-                    if (tempStrr == "<UNKNOWN>")
+                    GUI.Label(new Rect(580f, 493f, 480f, windowRect.height), SystemInfo.operatingSystem.ToUpper(), "DeviceReadout");
+                    GUI.Label(new Rect(580f, 569f, 410f, windowRect.height), SystemInfo.deviceUniqueIdentifier.ToUpper(), "DeviceReadout");
+                    GUI.Label(new Rect(580f, 648f, 410f, windowRect.height), SystemInfo.deviceModel.ToUpper(), "DeviceReadout");
+                    var deviceName = SystemInfo.deviceName.ToUpper();
+                    if (deviceName == "<UNKNOWN>")
                     {
-                        tempStrr = "UNNAMED";
+                        deviceName = "UNNAMED";
                     }
-                    GUI.Label(new Rect(580f, 723f, 410f, windowRect.height), tempStrr, "DeviceReadout");
+                    GUI.Label(new Rect(580f, 723f, 410f, windowRect.height), deviceName, "DeviceReadout");
                 }
                 else
                 {
                     GUI.DrawTexture(windowRect, devLCARSA);
-                    GUI.Label(new Rect(640f, 581f, 450f, windowRect.height), SystemInfo.graphicsDeviceVersion.ToString().ToUpper(), "DeviceReadout");
-                    GUI.Label(new Rect(640f, 648f, 450f, windowRect.height), SystemInfo.processorType.ToString().ToUpper(), "DeviceReadout");
+                    GUI.Label(new Rect(640f, 581f, 450f, windowRect.height), SystemInfo.graphicsDeviceVersion.ToUpper(), "DeviceReadout");
+                    GUI.Label(new Rect(640f, 648f, 450f, windowRect.height), SystemInfo.processorType.ToUpper(), "DeviceReadout");
                     GUI.Label(new Rect(640f, 714f, 450f, windowRect.height), SystemInfo.processorCount.ToString(), "DeviceReadout");
                     GUI.Label(new Rect(475f, 508f, 450f, windowRect.height), SystemInfo.systemMemorySize.ToString() + " MB", "DeviceReadoutB");
                     GUI.Label(new Rect(630f, 508f, 450f, windowRect.height), SystemInfo.graphicsMemorySize.ToString() + " MB", "DeviceReadoutB");
-                    GUI.Label(new Rect(880f, 714f, 210f, windowRect.height), SystemInfo.graphicsDeviceName.ToString().ToUpper(), "DeviceReadout");
+                    GUI.Label(new Rect(880f, 714f, 210f, windowRect.height), SystemInfo.graphicsDeviceName.ToUpper(), "DeviceReadout");
                 }
                 break;
             case Mode.Mag:
@@ -1222,8 +1220,8 @@ public class Main : MonoBehaviour, IRevMobListener
                 {
                     GUI.DrawTexture(windowRect, magLCARSB);
                     var tempMag = Utilities.GetCompassRaw();
-                    var round = Mathf.Sqrt(Mathf.Pow(tempMag.x, 2f) + Mathf.Pow(tempMag.y, 2f) + Mathf.Pow(tempMag.z, 2f));
-                    var roundT = Mathf.Round(round);
+                    var magnitude = Mathf.Sqrt(Mathf.Pow(tempMag.x, 2f) + Mathf.Pow(tempMag.y, 2f) + Mathf.Pow(tempMag.z, 2f));
+                    var roundT = Mathf.Round(magnitude);
                     var roundX = Mathf.Round(tempMag.x);
                     var roundY = Mathf.Round(tempMag.y);
                     var roundZ = Mathf.Round(tempMag.z);
@@ -1258,8 +1256,7 @@ public class Main : MonoBehaviour, IRevMobListener
                 {
                     GUI.DrawTexture(windowRect, gyroLCARS);
                     Vector3 tempGyro = gyroPoint.position;
-                    var sum = "MAG/ACC";
-                    GUI.Label(new Rect(561f, 503f, 450f, windowRect.height), sum, "MagReadout");
+                    GUI.Label(new Rect(561f, 503f, 450f, windowRect.height), "MAG/ACC", "MagReadout");
                     var xReadout = (Mathf.Round(tempGyro.x * 100) / 100).ToString();
                     var yReadout = (Mathf.Round(tempGyro.y * 100) / 100).ToString();
                     var zReadout = (Mathf.Round(tempGyro.z * 100) / 100).ToString();
@@ -1401,8 +1398,8 @@ public class Main : MonoBehaviour, IRevMobListener
                 else
                 {
                     GUI.DrawTexture(windowRect, magLCARSB);
-                    var round = Mathf.Sqrt(Mathf.Pow(curSensorRawMag.x, 2f) + Mathf.Pow(curSensorRawMag.y, 2f) + Mathf.Pow(curSensorRawMag.z, 2f));
-                    var roundT = Math.Round(round, 2).ToString();
+                    var magnitude = Mathf.Sqrt(Mathf.Pow(curSensorRawMag.x, 2f) + Mathf.Pow(curSensorRawMag.y, 2f) + Mathf.Pow(curSensorRawMag.z, 2f));
+                    var roundT = Math.Round(magnitude, 2).ToString();
                     var roundX = Math.Round(curSensorRawMag.x, 2).ToString();
                     var roundY = Math.Round(curSensorRawMag.y, 2).ToString();
                     var roundZ = Math.Round(curSensorRawMag.z, 2).ToString();
@@ -1430,7 +1427,7 @@ public class Main : MonoBehaviour, IRevMobListener
                 {
                     GUI.DrawTexture(windowRect, chromaLCARS);
                     float adjust = 5f;
-                    Vector3 chromaReadout = new Vector3(Mathf.Round(nodeScript.curData.r * (float)255), Mathf.Round(nodeScript.curData.g * (float)255), Mathf.Round(nodeScript.curData.b * (float)255));
+                    Vector3 chromaReadout = new Vector3(Mathf.Round(nodeScript.curData.r * 255f), Mathf.Round(nodeScript.curData.g * 255f), Mathf.Round(nodeScript.curData.b * 255f));
                     GUI.Label(new Rect(450, 537, 100, 400), chromaReadout.x.ToString(), "CamA");
                     GUI.Label(new Rect(450, 592, 100, 400), chromaReadout.y.ToString(), "CamA");
                     GUI.Label(new Rect(450, 647, 100, 400), chromaReadout.z.ToString(), "CamA");
@@ -1585,21 +1582,17 @@ public class Main : MonoBehaviour, IRevMobListener
         }
         else
         {
-            var aOffString = "CAMERA";
-            var aOnString = "AUDIO";
-
-            aOffString = "CAMERA" + " BETA";
-
-            aOnString = "AUDIO" + " BETA";
+            var camLabel = "CAMERA BETA";
+            var audioLabel = "AUDIO BETA";
 
             if (!Utilities.nodeOn)
             {
-                if (GUIToggleButtonRect(new Rect(260, 1500f, 390f, 130f), ref toggleCam, aOffString, buttonStyle))
+                if (GUIToggleButtonRect(new Rect(260, 1500f, 390f, 130f), ref toggleCam, camLabel, buttonStyle))
                 {
                     Beep();
                     ChangeMode(Mode.Cam);
                 }
-                if (GUIToggleButtonRect(new Rect(260f, 1610, 390f, 130), ref toggleAud, aOnString, buttonStyle))
+                if (GUIToggleButtonRect(new Rect(260f, 1610, 390f, 130), ref toggleAud, audioLabel, buttonStyle))
                 {
                     Beep();
                     ChangeMode(Mode.Audio);
@@ -1638,7 +1631,7 @@ public class Main : MonoBehaviour, IRevMobListener
                 ZoomCam(geoCam.GetComponent<Camera>(), 1);
             else if (mode == Mode.Cam)
             {
-                ZoomCam(webCam.GetComponent<Camera>(), 1);
+                ZoomCam(webCam, 1);
             }
             else if (mode == Mode.Geo)
             {
@@ -1652,7 +1645,7 @@ public class Main : MonoBehaviour, IRevMobListener
                 ZoomCam(geoCam.GetComponent<Camera>(), -1);
             else if (mode == Mode.Cam)
             {
-                ZoomCam(webCam.GetComponent<Camera>(), -1);
+                ZoomCam(webCam, -1);
             }
             else if (mode == Mode.Geo)
             {
@@ -2276,10 +2269,10 @@ public class Main : MonoBehaviour, IRevMobListener
             if ((float)Screen.height / Screen.width < 1.49f) //in 4:3
             {
 
-                var extraHeight = (Screen.width - Screen.height * 0.666f);
-                var yAdjust = (extraHeight / 2f) / Screen.width;
-                thisCam.width -= yAdjust / 2;
-                thisCam.x -= yAdjust / 30f;
+                var extraWidth = (Screen.width - Screen.height * 0.666f);
+                var xAdjust = (extraWidth / 2f) / Screen.width;
+                thisCam.width -= xAdjust / 2;
+                thisCam.x -= xAdjust / 30f;
                 if ((float)Screen.width / Screen.height == 0.75f)
                 {
                     thisCam.height *= 0.93f;
