@@ -18,8 +18,8 @@ public class GeoData : MonoBehaviour
 	private int currentFrame = 9;
 	private Vector2 orbitSpeed = new Vector2(1.5f, 22f);
 	private int texSize = 4;
-	private string imageFetchUrl_1 = "http://neo.sci.gsfc.nasa.gov/RenderData?si=";
-	private string imageFetchUrl_2 = "&cs=rgb&format=PNG&width=512&height=256";
+	private string imageFetchUrlStart = "http://neo.sci.gsfc.nasa.gov/RenderData?si=";
+	private string imageFetchUrlEnd = "&cs=rgb&format=PNG&width=512&height=256";
 	private TextureFormat format;
 	private bool imagesReady;
 	private int datasetsLoaded;
@@ -120,7 +120,7 @@ public class GeoData : MonoBehaviour
                     // Rotation is scaled by field of view over 60, so a drag turns the globe less
                     // when zoomed in. For example, at a field of view of 30 the same drag turns it
                     // half as far.
-                    geoEarth.transform.Rotate(Time.deltaTime * touch.deltaPosition.y * orbitSpeed.y * (float)GetComponent<Camera>().fieldOfView / 60f, touch.deltaPosition.x * -orbitSpeed.x * (float)GetComponent<Camera>().fieldOfView / 60f, 0f, Space.World);
+                    geoEarth.transform.Rotate(Time.deltaTime * touch.deltaPosition.y * orbitSpeed.y * GetComponent<Camera>().fieldOfView / 60f, touch.deltaPosition.x * -orbitSpeed.x * GetComponent<Camera>().fieldOfView / 60f, 0f, Space.World);
                 }
             }
             else
@@ -259,8 +259,7 @@ public class GeoData : MonoBehaviour
     /// </summary>
     private IEnumerator GetLandTemp()
     {
-        string url = landTempUrl;
-        WWW www = new WWW(url);
+        WWW www = new WWW(landTempUrl);
         int maxWait = 8;
         while (!www.isDone && maxWait > 0)
         {
@@ -290,14 +289,14 @@ public class GeoData : MonoBehaviour
                 // matched to id i. LoadImageIntoTexture then resizes it to the fetched image.
                 landTempTex.Add(new Texture2D(texSize, texSize, format, false));
                 yield return new WaitForSeconds(0.1f);
-                WWW www2 = new WWW(imageFetchUrl_1 + landTempIds[i] + imageFetchUrl_2);
+                WWW www2 = new WWW(imageFetchUrlStart + landTempIds[i] + imageFetchUrlEnd);
                 yield return www2;
                 www2.LoadImageIntoTexture(landTempTex[i]);
                 yield return new WaitForSeconds(0.1f);
                 // Each dataset adds up to 25 percent in total, spread over maxFrames images. The
                 // bar reaches 100 only when every dataset returns exactly maxFrames ids. For
                 // example, with maxFrames 10 each image adds 2.5.
-                loadingPercentage += 25f / (float)maxFrames;
+                loadingPercentage += 25f / maxFrames;
             }
             // The other datasets start half a second apart and then run at the same time. The last
             // of the three to finish sets imagesReady.
@@ -314,8 +313,7 @@ public class GeoData : MonoBehaviour
     /// </summary>
     private IEnumerator GetSeaTemp()
     {
-        string url = seaTempUrl;
-        WWW www = new WWW(url);
+        WWW www = new WWW(seaTempUrl);
         yield return www;
         if (www.error != null)
         {
@@ -331,19 +329,18 @@ public class GeoData : MonoBehaviour
         {
             seaTempTex.Add(new Texture2D(texSize, texSize, format, false));
             yield return new WaitForSeconds(0.1f);
-            WWW www2 = new WWW(imageFetchUrl_1 + seaTempIds[i] + imageFetchUrl_2);
+            WWW www2 = new WWW(imageFetchUrlStart + seaTempIds[i] + imageFetchUrlEnd);
             yield return www2;
             www2.LoadImageIntoTexture(seaTempTex[i]);
             yield return new WaitForSeconds(0.1f);
-            loadingPercentage += 25f / (float)maxFrames;
+            loadingPercentage += 25f / maxFrames;
         }
         imagesReady = ++datasetsLoaded == 3;
     }
 
     private IEnumerator GetVeg()
     {
-        string url = vegUrl;
-        WWW www = new WWW(url);
+        WWW www = new WWW(vegUrl);
         yield return www;
         if (www.error != null)
         {
@@ -359,19 +356,18 @@ public class GeoData : MonoBehaviour
         {
             vegTex.Add(new Texture2D(texSize, texSize, format, false));
             yield return new WaitForSeconds(0.1f);
-            WWW www2 = new WWW(imageFetchUrl_1 + vegIds[i] + imageFetchUrl_2);
+            WWW www2 = new WWW(imageFetchUrlStart + vegIds[i] + imageFetchUrlEnd);
             yield return www2;
             www2.LoadImageIntoTexture(vegTex[i]);
             yield return new WaitForSeconds(0.1f);
-            loadingPercentage += 25f / (float)maxFrames;
+            loadingPercentage += 25f / maxFrames;
         }
         imagesReady = ++datasetsLoaded == 3;
     }
 
     private IEnumerator GetChlor()
     {
-        string url = chlorUrl;
-        WWW www = new WWW(url);
+        WWW www = new WWW(chlorUrl);
         yield return www;
         if (www.error != null)
         {
@@ -387,11 +383,11 @@ public class GeoData : MonoBehaviour
         {
             chlorTex.Add(new Texture2D(texSize, texSize, format, false));
             yield return new WaitForSeconds(0.1f);
-            WWW www2 = new WWW(imageFetchUrl_1 + chlorIds[i] + imageFetchUrl_2);
+            WWW www2 = new WWW(imageFetchUrlStart + chlorIds[i] + imageFetchUrlEnd);
             yield return www2;
             www2.LoadImageIntoTexture(chlorTex[i]);
             yield return new WaitForSeconds(0.1f);
-            loadingPercentage += 25f / (float)maxFrames;
+            loadingPercentage += 25f / maxFrames;
         }
         imagesReady = ++datasetsLoaded == 3;
     }

@@ -40,10 +40,10 @@ public class GeoRenderer : MonoBehaviour
             // the replacement shader.
             alphaCam = new GameObject("alphaCam", new Type[]{typeof(Camera)});
             Camera camera = alphaCam.GetComponent<Camera>();
-            camera.CopyFrom(Camera.main.GetComponent<Camera>());
+            camera.CopyFrom(Camera.main);
             camera.clearFlags = CameraClearFlags.Nothing;
-            camera.cullingMask = -2147483648;
-            Camera.main.GetComponent<Camera>().cullingMask &= 2147483647;
+            camera.cullingMask = 1 << 31;
+            Camera.main.cullingMask &= ~(1 << 31);
             camera.depth += 1;
         }
         // Every child renderer must have a MeshFilter when wireframe is on.
@@ -120,8 +120,7 @@ public class GeoRenderer : MonoBehaviour
         glPoint = point.transform.position;
         if (shaded)
         {
-            Renderer[] array = renderers;
-            foreach (Renderer r in array)
+            foreach (Renderer r in renderers)
             {
                 MeshFilter mf = r.GetComponent<MeshFilter>();
                 Mesh m = mf.sharedMesh;
@@ -145,8 +144,8 @@ public class GeoRenderer : MonoBehaviour
         }
         if (alpha || texNoAlpha)
         {
-            alphaCam.transform.position = Camera.main.GetComponent<Camera>().transform.position;
-            alphaCam.transform.rotation = Camera.main.GetComponent<Camera>().transform.rotation;
+            alphaCam.transform.position = Camera.main.transform.position;
+            alphaCam.transform.rotation = Camera.main.transform.rotation;
             Camera camera = alphaCam.GetComponent<Camera>();
             if (alpha)
             {
