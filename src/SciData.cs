@@ -178,7 +178,7 @@ public class SciData : MonoBehaviour {
 
 		// Keeps at most the last 96 records. The loop stops one short of the end, so with 120
 		// records it plots indices 24 to 118, which is 95 points.
-		if (solarWindData.Count < 96) {
+		if (solarWindData.Count < recordsMax) {
 			indexStart = 0;
 		} else {
 			indexStart = solarWindData.Count - (int)recordsMax;
@@ -336,7 +336,7 @@ public class SciData : MonoBehaviour {
 
 			if (Main.currentSolarMode == 3) {
 				// The summary uses the newest record; with no records this index throws.
-				SciData.SolarWindData lastData = solarWindData [solarWindData.Count - 1];
+				SolarWindData lastData = solarWindData [solarWindData.Count - 1];
 				GUI.DrawTexture (new Rect(sciDataRect.x, sciDataRect.y, sciDataRect.width, sciDataRect.height), solarSummaryTex);
 				GUI.DrawTexture (new Rect (sciDataRect.x + 25, sciDataRect.y + 25, 332, 332), xrayWithOverlay);
 

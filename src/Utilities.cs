@@ -121,22 +121,22 @@ public class Utilities : MonoBehaviour
        float hrs = (float)LMST();
        // TimeSpan splits fractional hours, e.g. 13.5125 becomes 13:30:45.
        TimeSpan span =  TimeSpan.FromHours(hrs);
-       float hrCil = (float)span.Hours;
-       marsHrs = hrCil;
-       float minCil = (float)span.Minutes;
-       float secCil = (float) span.Seconds;
+       float hour = span.Hours;
+       marsHrs = hour;
+       float minute = span.Minutes;
+       float second = span.Seconds;
        string hr,min,sec;
-           if(hrCil < 10f)
-               {hr = "0" + hrCil.ToString();}
-           else{hr = hrCil.ToString();}
+           if(hour < 10f)
+               {hr = "0" + hour.ToString();}
+           else{hr = hour.ToString();}
 
-           if(minCil < 10f)
-               {min = "0" + minCil.ToString();}
-           else{min = minCil.ToString();}
+           if(minute < 10f)
+               {min = "0" + minute.ToString();}
+           else{min = minute.ToString();}
 
-           if(secCil < 10f)
-               {sec = "0" + secCil.ToString();}
-           else{sec = secCil.ToString();}
+           if(second < 10f)
+               {sec = "0" + second.ToString();}
+           else{sec = second.ToString();}
 
 	   string curTime = hr + ":" + min + ":" + sec;
 	   return curTime;
@@ -167,11 +167,11 @@ public class Utilities : MonoBehaviour
     {
         // CurrentTimeMillis is a double, so this division keeps the day fraction. 2440587.5 is the
         // Julian date of the Unix epoch.
-        double jdtt = 2440587.5 + CurrentTimeMillis() / 86400000 ;
-        double leepSeconds = 67.184;
+        double jdUtc = 2440587.5 + CurrentTimeMillis() / 86400000 ;
+        double leapSeconds = 67.184;
         // Converts UTC to Terrestrial Time by adding a fixed 67.184 s offset, expressed in days.
-        double JDTTsecs = jdtt + (leepSeconds / 86400.0);
-        return JDTTsecs;
+        double jdtt = jdUtc + (leapSeconds / 86400.0);
+        return jdtt;
     }
 
     public static double CurrentTimeMillis(){

@@ -194,14 +194,14 @@ public class Weather : MonoBehaviour {
 	   // measured value.
 	   float marshourRad = Utilities.ScaleToRange(marshour, 24, 0, 0, (Mathf.PI * 2.0f));
 	   float marshourSin = Mathf.Sin(marshourRad);
-	   float currentTempF;
+	   float currentTemp;
 	   if(country == "US")
 	   {
 	       // Uses the same country test as OnGUI so the unit matches the label.
-	       currentTempF = Utilities.ScaleToRange(marshourSin, -1, 1, marsminF, marsmaxF);}
+	       currentTemp = Utilities.ScaleToRange(marshourSin, -1, 1, marsminF, marsmaxF);}
 	   else{
-	        currentTempF = Utilities.ScaleToRange(marshourSin, -1, 1, marsminC, marsmaxC);}
-	   return Mathf.Round(currentTempF);
+	        currentTemp = Utilities.ScaleToRange(marshourSin, -1, 1, marsminC, marsmaxC);}
+	   return Mathf.Round(currentTemp);
 	}
 
 	    IEnumerator GetMarsWeather()
