@@ -52,11 +52,11 @@ public class BakingContrast : MonoBehaviour {
         Debug.Log("RGB: " + r + ":" + g + ":" + b);
 
         // Weighted Euclidean magnitude of the channels; white (255,255,255) gives about 172.
-        float a = Mathf.Sqrt(Mathf.Pow(0.299f * r, 2) + Mathf.Pow(0.587f * g, 2) + Mathf.Pow(0.114f * b, 2));
-        Debug.Log("LUMA: " + a);
+        float luma = Mathf.Sqrt(Mathf.Pow(0.299f * r, 2) + Mathf.Pow(0.587f * g, 2) + Mathf.Pow(0.114f * b, 2));
+        Debug.Log("LUMA: " + luma);
 
         // Maps 0 to 255 onto 0 to 5.25, so pure white scores about 3.54.
-        float bakingContrast = Utilities.ScaleToRange(a, 0, 255, 0, 5.25f);
+        float bakingContrast = Utilities.ScaleToRange(luma, 0, 255, 0, 5.25f);
         return bakingContrast;
     }
 

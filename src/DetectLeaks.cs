@@ -26,16 +26,16 @@ public class DetectLeaks : MonoBehaviour {
             if (dict.ContainsKey(key)) dict[key] += 1;
             else dict[key] = 1;
         }
-        List<KeyValuePair<string, int>> so = new List<KeyValuePair<string, int>>(dict);
+        List<KeyValuePair<string, int>> sorted = new List<KeyValuePair<string, int>>(dict);
 
-        so.Sort(delegate(KeyValuePair<string, int> firstPair, 
+        sorted.Sort(delegate(KeyValuePair<string, int> firstPair, 
                                              KeyValuePair<string, int> nextPair)
         {
             return nextPair.Value.CompareTo(firstPair.Value);
         });
         
         Debug.Log("==================================");
-        foreach (KeyValuePair<string,int> kV in so)
+        foreach (KeyValuePair<string,int> kV in sorted)
         {
             Debug.Log(kV.Key +": " + kV.Value);
         }

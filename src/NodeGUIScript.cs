@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using System.Runtime.InteropServices.ComTypes;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -75,8 +74,7 @@ public class NodeGUIScript : MonoBehaviour
 
 	void DidDiscoverPeripheral(string msg)
 	{
-		string didmsg = msg;
-		Debug.Log ("Unity fired DidDiscoverPeripheral with msg: " + didmsg);
+		Debug.Log ("Unity fired DidDiscoverPeripheral with msg: " + msg);
 		StartCoroutine ("DidDiscoverPeripheral2");
 	}
 

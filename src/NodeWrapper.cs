@@ -114,8 +114,7 @@ public class NodeWrapper {
 		/// </summary>
 		public static Peripheral GetDevices()
 		{
-			Peripheral _peripheral;
-			_peripheral = new Peripheral();
+			Peripheral _peripheral = new Peripheral();
 
 			if (Application.platform == RuntimePlatform.IPhonePlayer) {
 				u_getDevices (ref _peripheral);
@@ -137,8 +136,7 @@ public class NodeWrapper {
 		/// </summary>
 		public static NodeData GetNodeData()
 		{
-			NodeData _nodeData;
-			_nodeData = new NodeData();
+			NodeData _nodeData = new NodeData();
 
 			if (Application.platform == RuntimePlatform.IPhonePlayer) {
 				u_getNodeData (ref _nodeData);
