@@ -209,11 +209,11 @@ public class PlotPoints : MonoBehaviour
 
             GUI.skin = guiSkin;
 
-            Rect r = new Rect(456, 417, 648, 486);
+            Rect windowRect = new Rect(456, 417, 648, 486);
 
             if (Main.currentGpsMode == Main.GpsMode.Geo)
             {
-                GUI.DrawTexture(new Rect(r), geoLCARS);
+                GUI.DrawTexture(windowRect, geoLCARS);
                 GUI.Label(new Rect(740, 491, 500, 400), longitude + "\n" + latitude + "\n" + altitude, "GlobeReadout");
                 string onOff;
                 bool gpsOn = Input.location.isEnabledByUser;
@@ -225,7 +225,7 @@ public class PlotPoints : MonoBehaviour
             else if (Main.currentGpsMode == Main.GpsMode.Compass)
             {
                 heading = Mathf.Round(Input.compass.magneticHeading);
-                GUI.DrawTexture(new Rect(r), compassLCARS);
+                GUI.DrawTexture(windowRect, compassLCARS);
                 // Rotates the GUI by minus the heading to draw the rose, then by plus the heading
                 // to undo it so the label stays upright.
                 GUIUtility.RotateAroundPivot(-heading, pivot);

@@ -400,10 +400,6 @@ namespace UnityEngine
             this.height = height;
         }
 
-        public Rect(Rect source) : this(source.x, source.y, source.width, source.height)
-        {
-        }
-
         public bool Contains(Vector2 p)
         {
             return p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
